@@ -5,10 +5,10 @@ namespace galvaRex.Tests
 {
     public class FuncTests
     {
-        // Terminal 1, data 05 B7: the B7 is escaped as BE BF, checksum 02+00+01+02+05+B7 = 00C1.
+        // Terminal 1, data 05 B7 FF: the B7 is escaped as BE BF, checksum 02+00+01+03+05+B7+FF = 01C1.
         static byte[] Reply()
         {
-            return new byte[] { 0xB7, 0x02, 0x00, 0x01, 0x02, 0x05, 0xBE, 0xBF, 0x00, 0xC1, 0xB7 };
+            return new byte[] { 0xB7, 0x02, 0x00, 0x01, 0x03, 0x05, 0xBE, 0xBF, 0xFF, 0x01, 0xC1, 0xB7 };
         }
 
         [Fact]
@@ -23,14 +23,14 @@ namespace galvaRex.Tests
         public void DecoderReadsAGoodReply()
         {
             byte[] ret = null;
-            Assert.Equal("05 B7", new xFunc().Decoder(Reply(), 1, ref ret));
-            Assert.Equal(new byte[] { 0x05, 0xB7 }, ret);
+            Assert.Equal("05 B7 FF", new xFunc().Decoder(Reply(), 1, ref ret));
+            Assert.Equal(new byte[] { 0x05, 0xB7, 0xFF }, ret);
 
             // Flag 0x12 is a reply too.
             byte[] frame = Reply();
             frame[1] = 0x12;
-            frame[9] = 0xD1;
-            Assert.Equal("05 B7", new xFunc().Decoder(frame, 1, ref ret));
+            frame[10] = 0xD1;
+            Assert.Equal("05 B7 FF", new xFunc().Decoder(frame, 1, ref ret));
         }
 
         [Fact]
@@ -49,11 +49,11 @@ namespace galvaRex.Tests
             frame[1] = 0x01;
             Assert.Equal("Err:非应答包！", f.Decoder(frame, 1, ref ret));
             frame = Reply();
-            frame[10] = 0x00;
+            frame[11] = 0x00;
             Assert.Equal("Err:结束符错误！", f.Decoder(frame, 1, ref ret));
             Assert.Equal("Err:非请求终端的应答包！", f.Decoder(Reply(), 2, ref ret));
             frame = Reply();
-            frame[9] = 0xC2;
+            frame[10] = 0xC2;
             Assert.Equal("Err:校验和错误！", f.Decoder(frame, 1, ref ret));
             Assert.Null(ret);
         }
@@ -63,10 +63,10 @@ namespace galvaRex.Tests
         {
             byte[] frame = Reply();
             frame[3] = 0x05;
-            frame[9] = 0xC5;
+            frame[10] = 0xC5;
             byte[] ret = null;
-            Assert.Equal("05 B7", new xFunc().Decoder(frame, ref ret));
-            Assert.Equal(new byte[] { 0x05, 0xB7 }, ret);
+            Assert.Equal("05 B7 FF", new xFunc().Decoder(frame, ref ret));
+            Assert.Equal(new byte[] { 0x05, 0xB7, 0xFF }, ret);
         }
 
         [Fact]
