@@ -8,7 +8,8 @@ namespace Example
         // Example.exe IP PORT  or  Example.exe com NUMBER BAUD
         static void Main(string[] args)
         {
-            if (args.Length < 2)
+            bool xCom = args.Length > 0 && args[0] == "com";
+            if (args.Length < (xCom ? 3 : 2))
             {
                 Console.WriteLine("usage: Example.exe IP PORT | Example.exe com NUMBER BAUD");
                 return;
@@ -20,7 +21,7 @@ namespace Example
                 xTrade[i] = new csTrade();
                 xTrade[i].xTxcode = xTxcodes[i];
                 xTrade[i].xTimeOutMilliSeconds = 1000;
-                if (args[0] == "com")
+                if (xCom)
                 {
                     xTrade[i].xPortNum = int.Parse(args[1]);
                     xTrade[i].xBaudRate = int.Parse(args[2]);
@@ -33,7 +34,7 @@ namespace Example
             }
 
             xTrans xTrans = new xTrans();
-            if (args[0] == "com")
+            if (xCom)
                 xTrans.ComTrans(1, xTrade, true);
             else
                 xTrans.NetTrans(1, xTrade, true);
