@@ -127,7 +127,10 @@ namespace galvaRex
                     }
                 }
 
-                xNetTrans(xTerminalNum, xTrade, NeedDecode, xTimeOut);
+                if (!xNetTrans(xTerminalNum, xTrade, NeedDecode, xTimeOut))
+                {
+                    return false;
+                }
 
             }
             catch
@@ -162,10 +165,11 @@ namespace galvaRex
             {
                 // 10035 is the Winsock "would block" code, which a non-blocking connect raises
                 // while the connection is still in progress. Writability within 1,000,000
-                // microseconds (1 second) means it completed.
+                // microseconds (1 second) with no socket error means it completed; a refused
+                // connect can also be writable, with its error pending.
                 if (se.NativeErrorCode.Equals(10035))//Operation Successful but Blocking
                 {
-                    if (xSocket.Poll(1000000, SelectMode.SelectWrite))
+                    if (xSocket.Poll(1000000, SelectMode.SelectWrite) && (int)xSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == 0)
                     {
                         // Back to blocking so that ReceiveFrom honours the ReceiveTimeout set
                         // above.
@@ -173,11 +177,13 @@ namespace galvaRex
                     }
                     else
                     {                                                 
+                        xSocket.Close();
                         return false;
                     }
                 }
                 else
                 {
+                    xSocket.Close();
                     return false;
                 }
             }
@@ -237,17 +243,19 @@ namespace galvaRex
             {
                 if (se.NativeErrorCode.Equals(10035))//Operation Successful but Blocking
                 {
-                    if (xSocket.Poll(1000000, SelectMode.SelectWrite))
+                    if (xSocket.Poll(1000000, SelectMode.SelectWrite) && (int)xSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == 0)
                     {
                         xSocket.Blocking = true;
                     }
                     else
                     {
+                        xSocket.Close();
                         return null;
                     }
                 }
                 else
                 {
+                    xSocket.Close();
                     return null;
                 }
             }
@@ -317,12 +325,11 @@ namespace galvaRex
                                 BigBuff[RealBuffLen++] = ReceiveBuf[j];
                             }
 
-                            if (ReceiveBufLen > 1)
+                            if (RealBuffLen > 1)
                             {
-                                // The reply counts as complete only when a single received chunk
-                                // of at least two bytes ends in 0xB7. A lone 0xB7 arriving in its
-                                // own chunk does not end the wait.
-                                if (ReceiveBuf[ReceiveBufLen - 1] == 0xb7)
+                                // The reply counts as complete once the bytes gathered so far, at
+                                // least two, end in 0xB7, even when that 0xB7 arrives alone.
+                                if (BigBuff[RealBuffLen - 1] == 0xb7)
                                 {
                                     byte[] TempBuff = new byte[RealBuffLen];
                                     for (int i = 0; i < RealBuffLen; i++)
@@ -394,17 +401,19 @@ namespace galvaRex
             {
                 if (se.NativeErrorCode.Equals(10035))//Operation Successful but Blocking
                 {
-                    if (xSocket.Poll(1000000, SelectMode.SelectWrite))
+                    if (xSocket.Poll(1000000, SelectMode.SelectWrite) && (int)xSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == 0)
                     {
                         xSocket.Blocking = true;
                     }
                     else
                     {
+                        xSocket.Close();
                         return false;
                     }
                 }
                 else
                 {
+                    xSocket.Close();
                     return false;
                 }
             }
@@ -494,8 +503,8 @@ namespace galvaRex
                 }
 
                 // Port and baud rate come from the first trade. The summed timeout becomes the
-                // serial read and write timeout. If the port does not open, no trade is sent and
-                // xRetBuff stays unchanged.
+                // serial read and write timeout. If the port does not open, no trade is sent,
+                // xRetBuff stays unchanged and false is returned.
                 if (ComOpen(xTrade[0].xPortNum, xTrade[0].xBaudRate,xTimeOut))
                 {
                     for (i = 0; i < xTrade.Length;  i++ )
@@ -516,6 +525,10 @@ namespace galvaRex
                       
                     }
                     ComClose();
+                }
+                else
+                {
+                    return false;
                 }
 
             }

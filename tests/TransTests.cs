@@ -73,6 +73,16 @@ namespace galvaRex.Tests
                 return line.Device.Requests.FindAll(r => r.TerminalNum == xTerminalNum);
         }
 
+        // Nothing listens on a port just freed.
+        static int FreePort()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int free = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return free;
+        }
+
         static int Bcd(byte b)
         {
             return Convert.ToInt32(b.ToString("X2"));
@@ -106,13 +116,8 @@ namespace galvaRex.Tests
             new xTrans().NetTrans(12, xTrade, false);
             Assert.Equal(new byte[] { 0xB7, 0x02, 0x00, 0x0C, 0x02, 0x05, 0x33, 0x00, 0x48, 0xB7 }, xTrade[0].xRetBuff);
 
-            // Nothing listens on a port just freed.
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int free = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            xTrade = Batch("127.0.0.1", free);
-            new xTrans().NetTrans(13, xTrade, true);
+            xTrade = Batch("127.0.0.1", FreePort());
+            Assert.False(new xTrans().NetTrans(13, xTrade, true));
             Assert.Null(xTrade[1].xRetBuff);
         }
 
@@ -127,6 +132,7 @@ namespace galvaRex.Tests
         public void SocketSession()
         {
             xTrans t = new xTrans();
+            Assert.False(t.SocketOpen("127.0.0.1", FreePort(), 3000));
             Assert.True(t.SocketOpen("127.0.0.1", line.Port, 3000));
             Assert.Equal(new byte[] { 0x12, 0x05 }, t.SocketComm(0xF0, 15, null, 1000, true));
             Assert.Equal(new byte[] { 0x05, 0x33 }, t.SocketComm(0x38, 15, new byte[] { 0x01 }, 1000, true));
@@ -166,7 +172,7 @@ namespace galvaRex.Tests
             csTrade[] xTrade = Batch(null, 99);
             byte[] before = { 0x01 };
             xTrade[1].xRetBuff = before;
-            Assert.True(t.ComTrans(23, xTrade, true));
+            Assert.False(t.ComTrans(23, xTrade, true));
             Assert.Same(before, xTrade[1].xRetBuff);
         }
     }
