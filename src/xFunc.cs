@@ -124,9 +124,9 @@ namespace galvaRex
                 if (((DataBuff[2] << 8) + DataBuff[3]) != TerminalNum) return "Err:非请求终端的应答包！";
 
                 int RxCheckSum = (DataBuff[i - 3] << 8) + DataBuff[i - 2];
-                // The sum covers the flag byte through the last data byte, as in Encoder, and is
-                // stored high byte first before the end marker.
-                if (CheckSum(DataBuff, 1, i - 4) != RxCheckSum) return "Err:校验和错误！";
+                // The sum covers the flag byte through the last data byte, as in Encoder, and its
+                // low 16 bits are stored high byte first before the end marker.
+                if (CheckSum(DataBuff, 1, i - 4) % 65536 != RxCheckSum) return "Err:校验和错误！";
 
                 String RetStr = "";
                 int len = DataBuff[4];
@@ -192,7 +192,7 @@ namespace galvaRex
                 if (DataBuff[i - 1] != 0xB7) return "Err:结束符错误！";
 
                 int RxCheckSum = (DataBuff[i - 3] << 8) + DataBuff[i - 2];
-                if (CheckSum(DataBuff, 1, i - 4) != RxCheckSum) return "Err:校验和错误！";
+                if (CheckSum(DataBuff, 1, i - 4) % 65536 != RxCheckSum) return "Err:校验和错误！";
 
                 String RetStr = "";
                 int len = DataBuff[4];
