@@ -39,8 +39,9 @@ namespace galvaRex
                         IsActive = value[3];
                         xPassword = (value[4].ToString("X")).PadLeft(2, '0') + (value[5].ToString("X")).PadLeft(2, '0') + (value[6].ToString("X")).PadLeft(2, '0');
                         // Date bytes are BCD with the century fixed at 20, so 0x34,0x12,0x31 gives
-                        // 2034-12-31. Byte 7 is skipped.
-                        xValidDate = DateTime.Parse("20" + value[8].ToString("X").PadLeft(2, '0') + "-" + value[9].ToString("X") + "-" + value[10].ToString("X"));
+                        // 2034-12-31. Byte 7 is skipped. Bytes that make no date, such as unset
+                        // ones, give DateTime.MinValue and the doors are still read.
+                        DateTime.TryParse("20" + value[8].ToString("X").PadLeft(2, '0') + "-" + value[9].ToString("X") + "-" + value[10].ToString("X"), out xValidDate);
                         xDoor1TimeArea = value[11];
                         xDoor2TimeArea = value[12];
                         xDoor3TimeArea = value[13];
@@ -199,9 +200,11 @@ namespace galvaRex
                     if (value.Length == 4)
                     {
                         // The data holds no year, so the current year is used. "X2" keeps two
-                        // digits, so 0x05,0x01 gives month 05, day 01.
-                        xStartDate = Convert.ToDateTime(DateTime.Now.Year + "-" + value[0].ToString("X2") + "-" + value[1].ToString("X2"));
-                        xEndDate = Convert.ToDateTime(System.DateTime.Now.Year + "-" + value[2].ToString("X2") + "-" + value[3].ToString("X2"));
+                        // digits, so 0x05,0x01 gives month 05, day 01. Bytes that make no date in
+                        // that year, such as unset ones or 02-29 outside a leap year, give
+                        // DateTime.MinValue.
+                        DateTime.TryParse(DateTime.Now.Year + "-" + value[0].ToString("X2") + "-" + value[1].ToString("X2"), out xStartDate);
+                        DateTime.TryParse(System.DateTime.Now.Year + "-" + value[2].ToString("X2") + "-" + value[3].ToString("X2"), out xEndDate);
                     }
                 }
                 catch { }
@@ -355,7 +358,8 @@ namespace galvaRex
                     case 0x35:   //Txcode=0x35	//读假日时段
                         csHoliday xHoliday = new csHoliday();
                         xHoliday.xDecodeBuff = this.xRetBuff;
-                        // Both dates carry the current year, since the reply holds none.
+                        // Both dates carry the current year, since the reply holds none. One that
+                        // makes no date shows as 0001-01-01.
                         xTemp = "假日区间:" + xHoliday.xStartDate.ToString("yyyy-MM-dd") + " 至 " + xHoliday.xEndDate.ToString("yyyy-MM-dd");
                         break;
                     case 0x36:   //Txcode=0x36	//常开门或常闭门
