@@ -197,9 +197,9 @@ namespace galvaRex
                 if (NeedDecode && ret != null)
                 {
                     xFunc f = new xFunc();
-                    byte[] f18 = null;
-                    f.Decoder(ret, xTerminalNum, ref f18);
-                    xTrade[i].xRetBuff = f18;
+                    byte[] RetBuff = null;
+                    f.Decoder(ret, xTerminalNum, ref RetBuff);
+                    xTrade[i].xRetBuff = RetBuff;
                 }
                 else
                 {
@@ -273,9 +273,9 @@ namespace galvaRex
             if (NeedDecode && ret!=null)
             {
                 xFunc f = new xFunc();
-                byte[] f18 = null;
-                f.Decoder(ret, xTerminalNum,  ref f18);
-                return f18;
+                byte[] RetBuff = null;
+                f.Decoder(ret, xTerminalNum,  ref RetBuff);
+                return RetBuff;
             }
             else
             {
@@ -453,9 +453,9 @@ namespace galvaRex
             if (NeedDecode && ret != null)
             {
                 xFunc f = new xFunc();
-                byte[] f18 = null;
-                f.Decoder(ret, xTerminalNum, ref f18);
-                return f18;
+                byte[] RetBuff = null;
+                f.Decoder(ret, xTerminalNum, ref RetBuff);
+                return RetBuff;
             }
             else
             {
@@ -513,9 +513,9 @@ namespace galvaRex
                         if (NeedDecode && ret != null)
                         {
                             xFunc f = new xFunc();
-                            byte[] f18 = null;
-                            f.Decoder(ret, xTerminalNum, ref f18);
-                            xTrade[i].xRetBuff = f18;
+                            byte[] RetBuff = null;
+                            f.Decoder(ret, xTerminalNum, ref RetBuff);
+                            xTrade[i].xRetBuff = RetBuff;
                         }
                         else
                         {
