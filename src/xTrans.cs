@@ -20,8 +20,6 @@ namespace galvaRex
         private static byte[] ReceiveBuf = new byte[1024];
         private static int ReceiveBufLen = 0;
         private Socket xSocket;
-        private IPAddress mcastAddress;
-        private IPEndPoint IPsender;
         private EndPoint tempRemoteEP;
         private SerialPort sp;
 
@@ -149,9 +147,7 @@ namespace galvaRex
 
             // The address and port come from the first trade only. All trades go over this one
             // connection, in array order.
-            mcastAddress = System.Net.IPAddress.Parse(xTrade[0].xIP);
-            IPsender = new IPEndPoint(mcastAddress, xTrade[0].xPortNum);
-            tempRemoteEP = (EndPoint)IPsender;
+            tempRemoteEP = new IPEndPoint(System.Net.IPAddress.Parse(xTrade[0].xIP), xTrade[0].xPortNum);
 
             //Set Non-blocking mode
             xSocket.Blocking = false;
@@ -227,9 +223,7 @@ namespace galvaRex
             xSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             xSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, TimeOutMilliSeconds);
 
-            mcastAddress = System.Net.IPAddress.Parse(xIP);
-            IPsender = new IPEndPoint(mcastAddress, PortNum);
-            tempRemoteEP = (EndPoint)IPsender;
+            tempRemoteEP = new IPEndPoint(System.Net.IPAddress.Parse(xIP), PortNum);
 
             //Set Non-blocking mode
             xSocket.Blocking = false;
@@ -385,9 +379,7 @@ namespace galvaRex
             xSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             xSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, xTotalTimeOut);
 
-            mcastAddress = System.Net.IPAddress.Parse(xIP);
-            IPsender = new IPEndPoint(mcastAddress, xPortNum);
-            tempRemoteEP = (EndPoint)IPsender;
+            tempRemoteEP = new IPEndPoint(System.Net.IPAddress.Parse(xIP), xPortNum);
 
             //Set Non-blocking mode
             xSocket.Blocking = false;
