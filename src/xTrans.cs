@@ -159,11 +159,11 @@ namespace galvaRex
             }
             catch (SocketException se)
             {
-                // 10035 is the Winsock "would block" code, which a non-blocking connect raises
-                // while the connection is still in progress. Writability within 1,000,000
-                // microseconds (1 second) with no socket error means it completed; a refused
-                // connect can also be writable, with its error pending.
-                if (se.NativeErrorCode.Equals(10035))//Operation Successful but Blocking
+                // A non-blocking connect raises WouldBlock while the connection is still in
+                // progress. Writability within 1,000,000 microseconds (1 second) with no socket
+                // error means it completed; a refused connect can also be writable, with its
+                // error pending.
+                if (se.SocketErrorCode == SocketError.WouldBlock)//Operation Successful but Blocking
                 {
                     if (xSocket.Poll(1000000, SelectMode.SelectWrite) && (int)xSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == 0)
                     {
@@ -235,7 +235,7 @@ namespace galvaRex
             }
             catch(SocketException se)
             {
-                if (se.NativeErrorCode.Equals(10035))//Operation Successful but Blocking
+                if (se.SocketErrorCode == SocketError.WouldBlock)//Operation Successful but Blocking
                 {
                     if (xSocket.Poll(1000000, SelectMode.SelectWrite) && (int)xSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == 0)
                     {
@@ -391,7 +391,7 @@ namespace galvaRex
             }
             catch (SocketException se)
             {
-                if (se.NativeErrorCode.Equals(10035))//Operation Successful but Blocking
+                if (se.SocketErrorCode == SocketError.WouldBlock)//Operation Successful but Blocking
                 {
                     if (xSocket.Poll(1000000, SelectMode.SelectWrite) && (int)xSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == 0)
                     {
