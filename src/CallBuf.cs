@@ -365,12 +365,12 @@ namespace galvaRex
                     case 0x36:   //Txcode=0x36	//常开门或常闭门
                         csKeep xKeep = new csKeep();
                         xKeep.xDecodeBuff = this.xRetBuff;
-                        string[] xKeepFalgs = new string[] { "无效", "常开", "常闭", "保留" };
+                        string[] xKeepFlags = new string[] { "无效", "常开", "常闭", "保留" };
                         xTemp = "作用时区:" + xKeep.xStartTime + " - " + xKeep.xEndTime + ",";
-                        xTemp = xTemp + "1号门:" + xKeepFalgs[xKeep.xDoor1Flag] + ",";
-                        xTemp = xTemp + "2号门:" + xKeepFalgs[xKeep.xDoor2Flag] + ",";
-                        xTemp = xTemp + "3号门:" + xKeepFalgs[xKeep.xDoor3Flag] + ",";
-                        xTemp = xTemp + "4号门:" + xKeepFalgs[xKeep.xDoor4Flag] + ",";
+                        xTemp = xTemp + "1号门:" + xKeepFlags[xKeep.xDoor1Flag] + ",";
+                        xTemp = xTemp + "2号门:" + xKeepFlags[xKeep.xDoor2Flag] + ",";
+                        xTemp = xTemp + "3号门:" + xKeepFlags[xKeep.xDoor3Flag] + ",";
+                        xTemp = xTemp + "4号门:" + xKeepFlags[xKeep.xDoor4Flag] + ",";
                         xTemp = xTemp + "周一:" + (xKeep.xMonday ? "√" : "×") + ",";
                         xTemp = xTemp + "周二:" + (xKeep.xTuesday ? "√" : "×") + ",";
                         xTemp = xTemp + "周三:" + (xKeep.xWednesday ? "√" : "×") + ",";
