@@ -483,10 +483,10 @@ namespace galvaRex
                         xTemp = xTemp + "4号门时段标号:" + xWarrant.xDoor4TimeArea + ",";
                         // 2 defers to the door's time area and 1 allows. Anything else, 0 or 3,
                         // denies.
-                        xTemp = xTemp + "1号门权限:" + (xWarrant.xDoor1Warrant.Equals((byte)0x02) ? "由1号门的时段标号决定" : (xWarrant.xDoor1Warrant.Equals((byte)0x01) ? "允许通行" : "禁止通行")) + ",";
-                        xTemp = xTemp + "2号门权限:" + (xWarrant.xDoor2Warrant.Equals((byte)0x02) ? "由2号门的时段标号决定" : (xWarrant.xDoor2Warrant.Equals((byte)0x01) ? "允许通行" : "禁止通行")) + ",";
-                        xTemp = xTemp + "3号门权限:" + (xWarrant.xDoor3Warrant.Equals((byte)0x02) ? "由3号门的时段标号决定" : (xWarrant.xDoor3Warrant.Equals((byte)0x01) ? "允许通行" : "禁止通行")) + ",";
-                        xTemp = xTemp + "4号门权限:" + (xWarrant.xDoor4Warrant.Equals((byte)0x02) ? "由4号门的时段标号决定" : (xWarrant.xDoor4Warrant.Equals((byte)0x01) ? "允许通行" : "禁止通行"));
+                        xTemp = xTemp + "1号门权限:" + (xWarrant.xDoor1Warrant.Equals(0x02) ? "由1号门的时段标号决定" : (xWarrant.xDoor1Warrant.Equals(0x01) ? "允许通行" : "禁止通行")) + ",";
+                        xTemp = xTemp + "2号门权限:" + (xWarrant.xDoor2Warrant.Equals(0x02) ? "由2号门的时段标号决定" : (xWarrant.xDoor2Warrant.Equals(0x01) ? "允许通行" : "禁止通行")) + ",";
+                        xTemp = xTemp + "3号门权限:" + (xWarrant.xDoor3Warrant.Equals(0x02) ? "由3号门的时段标号决定" : (xWarrant.xDoor3Warrant.Equals(0x01) ? "允许通行" : "禁止通行")) + ",";
+                        xTemp = xTemp + "4号门权限:" + (xWarrant.xDoor4Warrant.Equals(0x02) ? "由4号门的时段标号决定" : (xWarrant.xDoor4Warrant.Equals(0x01) ? "允许通行" : "禁止通行"));
                         break;
                     case 0xE3:     //Txcode=0xE3 //查询禁止开门超时报警使能值	
                         xTemp = "门号:" + this.xRetBuff[0] + ",开门超时报警标志:" + this.xRetBuff[1];
